@@ -150,6 +150,11 @@ namespace Syncfusion.Maui.Maps
         /// </summary>
         public event EventHandler<TappedEventArgs> Tapped;
 
+        /// <summary>
+        /// Occurs when a zoom or a pan moves what the centre of the map shows.
+        /// </summary>
+        public event EventHandler<CenterChangedEventArgs> CenterChanged;
+
         #endregion
 
         #region Internals
@@ -835,6 +840,24 @@ namespace Syncfusion.Maui.Maps
                 Touchposition = position
             };
             Tapped?.Invoke(this, args);
+        }
+
+        internal void RaiseOnCenterChanged()
+        {
+            if (CenterChanged != null && Maps != null)
+            {
+                Rect bounds = Maps.PlotAreaBounds;
+                MapLatLng ToLatLng(Point latLng) => new MapLatLng(latLng.Y, latLng.X);
+                MapLatLng PointToLatLng(double x, double y) => ToLatLng(this.ShapeHelper.GetLatitudeLongitudeFromPoint(new Point(x, y)));
+                CenterChanged.Invoke(this, new CenterChangedEventArgs()
+                {
+                    CenterPosition = ToLatLng(this.ShapeHelper.CalculateCenter()),
+                    TopLeftPosition = PointToLatLng(bounds.Left, bounds.Top),
+                    TopRightPosition = PointToLatLng(bounds.Right, bounds.Top),
+                    BottomLeftPosition = PointToLatLng(bounds.Left, bounds.Bottom),
+                    BottomRightPosition = PointToLatLng(bounds.Right, bounds.Bottom),
+                });
+            }
         }
 
         #endregion

@@ -96,12 +96,13 @@ namespace Syncfusion.Maui.Maps
 		/// </summary>
 		internal void DrawLabels(ICanvas canvas, IShapeLayer shapeLayer)
 		{
-			canvas.SaveState();
 			// A zero or negative font size disables labels altogether.
 			if (!shapeLayer.ShowDataLabels || shapeLayer.DataLabelSettings == null || string.IsNullOrEmpty(shapeLayer.DataLabelSettings.DataLabelPath) || (shapeLayer.DataLabelSettings.DataLabelStyle != null && shapeLayer.DataLabelSettings.DataLabelStyle.FontSize <= 0))
 			{
 				return;
 			}
+
+			canvas.SaveState();
 
 			foreach (var item in this.Segments)
 			{

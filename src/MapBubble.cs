@@ -1,0 +1,26 @@
+namespace Syncfusion.Maui.Maps
+{
+    /// <summary>
+    /// A bubble drawn over the shape of the same index.
+    /// </summary>
+    internal class MapBubble
+    {
+        internal int Index { get; set; }
+
+        internal double BubbleSize { get; set; }
+
+        internal float BubbleWidth { get; set; }
+
+        internal object BubbleColorValue { get; set; }
+
+        internal Brush BubbleFill { get; set; }
+
+        internal Brush OldBubbleFill { get; set; }
+
+        internal PointF MidPoint { get; set; }
+
+        internal bool IsInsideView { get; set; }
+
+        internal bool IsBubbleHovered { get; set; }
+    }
+}

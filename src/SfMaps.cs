@@ -1,0 +1,179 @@
+using Syncfusion.Maui.Core;
+
+namespace Syncfusion.Maui.Maps
+{
+    /// <summary>
+    /// The map control: shows one <see cref="MapLayer"/> in its plot area, with the shape layer's
+    /// legend on the side the legend names.
+    /// </summary>
+    public class SfMaps : ContentView, IMaps
+    {
+        #region Bindable Properties
+
+        /// <summary>
+        /// Identifies the <see cref="Layer"/> bindable property.
+        /// </summary>
+        public static readonly BindableProperty LayerProperty = BindableProperty.Create(nameof(Layer), typeof(MapLayer), typeof(SfMaps), null, propertyChanged: OnLayerPropertyChanged);
+
+        #endregion
+
+        #region Fields
+
+        private readonly AbsoluteLayout rootLayout;
+
+        private readonly SfLegend legendView;
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SfMaps"/> class.
+        /// </summary>
+        public SfMaps()
+        {
+            this.PlotArea = new MapPlotArea(this);
+            this.legendView = new SfLegend { IsVisible = false };
+            this.rootLayout = new AbsoluteLayout { Children = { this.PlotArea, this.legendView } };
+            this.Content = this.rootLayout;
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the layer the map shows.
+        /// </summary>
+        public MapLayer Layer
+        {
+            get { return (MapLayer)this.GetValue(LayerProperty); }
+            set { this.SetValue(LayerProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets the plot area that shows the layer.
+        /// </summary>
+        internal MapPlotArea PlotArea { get; }
+
+        /// <summary>
+        /// Gets the bounds of the plot area: the map's size less the legend's share.
+        /// </summary>
+        internal Rect PlotAreaBounds { get; private set; } = Rect.Zero;
+
+        MapPlotArea IMaps.PlotArea => this.PlotArea;
+
+        Rect IMaps.PlotAreaBounds => this.PlotAreaBounds;
+
+        MapLayer IMaps.Layer => this.Layer;
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Fills the legend with one item per colour mapping of its source and shows it, or hides
+        /// it when the layer has no legend; then lays the map out again.
+        /// </summary>
+        internal void UpdateLegend()
+        {
+            var layer = this.Layer as MapShapeLayer;
+            var legend = layer?.Legend;
+            this.legendView.IsVisible = legend != null;
+            if (legend != null)
+            {
+                var mappings = legend.SourceType == LegendSourceType.Bubble ? layer.BubbleSettings?.ColorMappings : layer.ColorMappings;
+                ((ILegend)legend).ItemsSource = mappings?.Select(mapping => new LegendItem
+                {
+                    Text = mapping.Text,
+                    IconBrush = new SolidColorBrush(mapping.Color),
+                    IconType = legend.IconType,
+                    IconSize = legend.IconSize,
+                    TextStyle = legend.TextStyle,
+                }).ToList();
+                this.legendView.UpdateItems(legend, legend.Placement);
+            }
+
+            if (this.Width > 0 && this.Height > 0)
+            {
+                this.ArrangeMap(this.Width, this.Height);
+            }
+        }
+
+        /// <inheritdoc/>
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            this.ArrangeMap(width, height);
+        }
+
+        /// <inheritdoc/>
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (this.Layer != null)
+            {
+                SetInheritedBindingContext(this.Layer, this.BindingContext);
+            }
+        }
+
+        private static void OnLayerPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var maps = (SfMaps)bindable;
+            if (oldValue is MapLayer oldLayer)
+            {
+                oldLayer.Maps = null;
+                oldLayer.Parent = null;
+            }
+
+            if (newValue is MapLayer layer)
+            {
+                layer.Maps = maps;
+                layer.Parent = maps;
+                SetInheritedBindingContext(layer, maps.BindingContext);
+            }
+
+            maps.PlotArea.SetLayer(oldValue as MapLayer, newValue as MapLayer);
+            maps.UpdateLegend();
+        }
+
+        private void ArrangeMap(double width, double height)
+        {
+            var legend = (this.Layer as MapShapeLayer)?.Legend;
+            Rect plotArea = new Rect(0, 0, width, height);
+            if (legend != null)
+            {
+                double share = ((ILegend)legend).ItemsMaximumHeightRequest();
+                Size desired = ((IView)this.legendView).Measure(width, height);
+                Rect legendBounds;
+                switch (legend.Placement)
+                {
+                    case LegendPlacement.Top:
+                        legendBounds = new Rect(0, 0, width, Math.Min(desired.Height, height * share));
+                        plotArea = new Rect(0, legendBounds.Height, width, height - legendBounds.Height);
+                        break;
+                    case LegendPlacement.Left:
+                        legendBounds = new Rect(0, 0, Math.Min(desired.Width, width * share), height);
+                        plotArea = new Rect(legendBounds.Width, 0, width - legendBounds.Width, height);
+                        break;
+                    case LegendPlacement.Right:
+                        legendBounds = new Rect(width - Math.Min(desired.Width, width * share), 0, Math.Min(desired.Width, width * share), height);
+                        plotArea = new Rect(0, 0, width - legendBounds.Width, height);
+                        break;
+                    default:
+                        legendBounds = new Rect(0, height - Math.Min(desired.Height, height * share), width, Math.Min(desired.Height, height * share));
+                        plotArea = new Rect(0, 0, width, height - legendBounds.Height);
+                        break;
+                }
+
+                AbsoluteLayout.SetLayoutBounds(this.legendView, legendBounds);
+            }
+
+            AbsoluteLayout.SetLayoutBounds(this.PlotArea, plotArea);
+            this.PlotAreaBounds = new Rect(0, 0, plotArea.Width, plotArea.Height);
+            this.PlotArea.LayoutLayer();
+        }
+
+        #endregion
+    }
+}

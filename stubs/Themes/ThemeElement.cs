@@ -1,0 +1,72 @@
+// Stand-in for the outside theme support: applies the application's implicit style for an
+// element's type to elements that MAUI's implicit styles never reach.
+namespace Syncfusion.Maui.Themes
+{
+    /// <summary>
+    /// An element that hears when the theme changes.
+    /// </summary>
+    public interface IThemeElement
+    {
+        /// <summary>Called when the common theme changes.</summary>
+        void OnCommonThemeChanged(string oldTheme, string newTheme);
+
+        /// <summary>Called when the control's theme changes.</summary>
+        void OnControlThemeChanged(string oldTheme, string newTheme);
+    }
+
+    /// <summary>
+    /// Applies theme styles.
+    /// </summary>
+    public static class ThemeElement
+    {
+        /// <summary>
+        /// Applies the implicit style for the element's type found in the application's resources
+        /// (merged dictionaries included), keeping its dynamic resources dynamic. Does nothing when
+        /// there is no application or no such style.
+        /// </summary>
+        public static void InitializeThemeResources(this IThemeElement element, string controlKey)
+        {
+            if (element is not Element target || Application.Current == null)
+            {
+                return;
+            }
+
+            if (Application.Current.Resources.TryGetValue(target.GetType().FullName, out var value) && value is Style style)
+            {
+                foreach (var setter in style.Setters)
+                {
+                    if (setter.Value is Microsoft.Maui.Controls.Internals.DynamicResource dynamicResource)
+                    {
+                        target.SetDynamicResource(setter.Property, dynamicResource.Key);
+                        if (Application.Current.Resources.TryGetValue(dynamicResource.Key, out var resource))
+                        {
+                            target.SetValue(setter.Property, resource);
+                        }
+                    }
+                    else if (setter.Value is BindableObject themed && setter.Value is IThemeElement)
+                    {
+                        target.SetValue(setter.Property, CloneThemed(themed));
+                    }
+                    else
+                    {
+                        target.SetValue(setter.Property, setter.Value);
+                    }
+                }
+            }
+        }
+
+        private static object CloneThemed(BindableObject source)
+        {
+            var copy = (BindableObject)Activator.CreateInstance(source.GetType());
+            foreach (var field in source.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy))
+            {
+                if (field.GetValue(null) is BindableProperty property && !property.IsReadOnly && source.IsSet(property))
+                {
+                    copy.SetValue(property, source.GetValue(property));
+                }
+            }
+
+            return copy;
+        }
+    }
+}
