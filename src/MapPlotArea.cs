@@ -96,6 +96,13 @@ namespace Syncfusion.Maui.Maps
             }
 
             this.MapTileLayerLayout.Clear();
+            foreach (var layout in new[] { newLayer?.ElementLayout, newLayer?.MapTooltipLayout }.OfType<AbsoluteLayout>())
+            {
+                // Marker views and the tooltip are placed in plot-area coordinates.
+                AbsoluteLayout.SetLayoutBounds(layout, new Rect(0, 0, 1, 1));
+                AbsoluteLayout.SetLayoutFlags(layout, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.All);
+            }
+
             this.MapPanZoomListener = new MapZoomPanListener(newLayer is MapTileLayer);
             var behavior = newLayer?.ZoomPanBehavior;
             if (behavior != null)
