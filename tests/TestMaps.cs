@@ -21,7 +21,7 @@ namespace Syncfusion.Maui.Maps.Tests
 
         public string Label { get; set; }
 
-        public string Group { get; set; }
+        public object Value { get; set; }
 
         public double Population
         {
@@ -41,6 +41,15 @@ namespace Syncfusion.Maui.Maps.Tests
     /// </summary>
     internal static class TestMaps
     {
+        /// <summary>Squares of 10 degrees from longitude 0, 20, 40 and 60, latitude 0 to 10.</summary>
+        internal const string FourSquares = """
+            {"type":"FeatureCollection","features":[
+             {"type":"Feature","properties":{"name":"A"},"geometry":{"type":"Polygon","coordinates":[[[0,0],[10,0],[10,10],[0,10],[0,0]]]}},
+             {"type":"Feature","properties":{"name":"B"},"geometry":{"type":"Polygon","coordinates":[[[20,0],[30,0],[30,10],[20,10],[20,0]]]}},
+             {"type":"Feature","properties":{"name":"C"},"geometry":{"type":"Polygon","coordinates":[[[40,0],[50,0],[50,10],[40,10],[40,0]]]}},
+             {"type":"Feature","properties":{"name":"D"},"geometry":{"type":"Polygon","coordinates":[[[60,0],[70,0],[70,10],[60,10],[60,0]]]}}]}
+            """;
+
         /// <summary>A: a square from lon 0..10, lat 0..10. B: a square lon 20..30, lat 0..10.</summary>
         internal const string TwoSquares = """
             {"type":"FeatureCollection","features":[
