@@ -198,7 +198,7 @@ namespace Syncfusion.Maui.Core.Hosting
         /// <inheritdoc/>
         public SizeF GetStringSize(string value, IFont font, float fontSize, HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment) => this.GetStringSize(value, font, fontSize);
 
-        private static string F(double value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+        private static string F(double value) => value.ToString("0.##", CultureInfo.InvariantCulture) is "-0" ? "0" : value.ToString("0.##", CultureInfo.InvariantCulture);
 
         private static string Hex(Color color) => color == null ? "none" : color.ToArgbHex().Length == 9 ? "#" + color.ToArgbHex()[3..] : color.ToArgbHex();
 
