@@ -788,7 +788,8 @@ namespace Syncfusion.Maui.Maps
 
         private static void OnShapeAppearancePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            Redraw(bindable, GetShapeHelper(bindable).OnShapeCustomizePropertiesChanged((IShapeLayer)bindable));
+            // The theme sets these from MapLayer's constructor, before the layer has its helper.
+            Redraw(bindable, GetShapeHelper(bindable)?.OnShapeCustomizePropertiesChanged((IShapeLayer)bindable) == true);
         }
 
         private static void OnPrimaryValuePathPropertyChanged(BindableObject bindable, object oldValue, object newValue)
