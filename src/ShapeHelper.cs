@@ -1553,16 +1553,14 @@ namespace Syncfusion.Maui.Maps
 				{
 					// Zero for both MinValue and MaxValue is taken to mean the bubble data has
 					// never been gathered, so colours and sizes are read from the items first.
-					// Otherwise only the fills are refreshed.
+					// The fills are refreshed either way.
 					if ((bool)newValue && shapeLayer.BubbleSettings.MaxValue == 0 && shapeLayer.BubbleSettings.MinValue == 0)
 					{
 						this.AssignBubbleColorValue(shapeLayer);
 						this.AssignBubbleSize(shapeLayer);
 					}
-					else
-					{
-						this.UpdateBubbleFill(shapeLayer);
-					}
+
+					this.UpdateBubbleFill(shapeLayer);
 
 					this.UpdateBubbleWidth(shapeLayer);
 				}
