@@ -80,10 +80,11 @@ namespace Syncfusion.Maui.Maps.Tests
         [Fact]
         public void AMouseOverAShapeHoversItAndLeavingResetsIt()
         {
-            var (layer, maps, host) = Show();
+            var (layer, maps, host) = Show(layer => layer.ShowShapeTooltip = true);
             maps.PlotArea.OnTouch(new PointerEventArgs(PointerActions.Moved, InA, PointerDeviceType.Mouse));
             host.Advance(300);
             Assert.True(layer.ShapeHelper.Segments[0].IsHovered);
+            Assert.Equal("A", ((Label)Tooltip(layer).Content).Text);
             Assert.Equal(Utility.ColorLerp(layer.ShapeFill.ToColor(), Colors.Black, 0.3f), Fill(layer, 0));
 
             maps.PlotArea.OnTouch(new PointerEventArgs(PointerActions.Exited, Sea, PointerDeviceType.Mouse));

@@ -79,6 +79,27 @@ namespace Syncfusion.Maui.Maps.Tests
         }
 
         [Fact]
+        public void APinchZoomsTheTilesAboutItsPointAndAFractionScalesTheirLayout()
+        {
+            var marker = new MapMarker { Latitude = 0, Longitude = 90 };
+            var layer = new MapTileLayer { ZoomPanBehavior = new MapZoomPanBehavior() };
+            ((System.Collections.ObjectModel.ObservableCollection<MapMarker>)layer.Markers).Add(marker);
+            var (_, maps) = Show(layer);
+            var listener = maps.PlotArea.MapPanZoomListener;
+
+            listener.OnPinch(new Syncfusion.Maui.Core.Internals.PinchEventArgs(GestureStatus.Started, new Point(256, 256), 0, 1));
+            listener.OnPinch(new Syncfusion.Maui.Core.Internals.PinchEventArgs(GestureStatus.Running, new Point(256, 256), 0, 1.5));
+            Assert.Equal(1, layer.Scale);
+            Assert.Equal(1.5, maps.PlotArea.MapTileLayerLayout.Scale);
+            // Longitude 90 is 128 pixels east of the centre at level 1, scaled by 1.5.
+            Assert.Equal(256 + (128 * 1.5), marker.Position.X, 0.05);
+
+            listener.OnPinch(new Syncfusion.Maui.Core.Internals.PinchEventArgs(GestureStatus.Running, new Point(256, 256), 0, 1.5));
+            Assert.Equal(2, layer.Scale);
+            Assert.Contains("/2/1/1.png", Tiles(maps).Keys);
+        }
+
+        [Fact]
         public void ValidBoundsPickTheCentreAndLevelAndNaNBoundsAreIgnored()
         {
             var bounds = new MapLatLngBounds { Northeast = new MapLatLng(10, 10), Southwest = new MapLatLng(-10, -10) };
