@@ -490,10 +490,16 @@ namespace Syncfusion.Maui.Maps
 
             var helper = this.ShapeHelper;
             helper.GetScaleFactor(this.Maps, helper.BoundingBox);
-            helper.ActualScale = helper.ScaleFactor;
-            helper.ScaleFactor = helper.ActualScale * zoomFactor;
             Point min = this.GetPoint(helper.BoundingBox.MinX, helper.BoundingBox.MinY);
             Point max = this.GetPoint(helper.BoundingBox.MaxX, helper.BoundingBox.MaxY);
+            if (this.GeometryType == MapGeometryType.Points)
+            {
+                // GetScaleFactor fits the Mercator extent; plain points fit their own extent.
+                helper.ScaleFactor = Math.Min(this.Maps.PlotAreaBounds.Width / Math.Abs(max.X - min.X), this.Maps.PlotAreaBounds.Height / Math.Abs(max.Y - min.Y));
+            }
+
+            helper.ActualScale = helper.ScaleFactor;
+            helper.ScaleFactor = helper.ActualScale * zoomFactor;
             helper.TransTransform = new Point((this.Maps.PlotAreaBounds.Width - ((min.X + max.X) * helper.ScaleFactor)) / 2, (this.Maps.PlotAreaBounds.Height - ((min.Y + max.Y) * helper.ScaleFactor)) / 2);
             this.Refresh();
         }
@@ -506,7 +512,10 @@ namespace Syncfusion.Maui.Maps
             var helper = this.ShapeHelper;
             if (helper.Maps != null)
             {
-                Point latLng = helper.GetLatitudeLongitudeFromPoint(pivot);
+                // The coordinate under the pivot, undoing the Mercator or the plain projection.
+                Point latLng = this.GeometryType == MapGeometryType.Points
+                    ? new Point(helper.BoundingBox.MinX + ((pivot.X - helper.TransTransform.X) / helper.ScaleFactor), helper.BoundingBox.MaxY - ((pivot.Y - helper.TransTransform.Y) / helper.ScaleFactor))
+                    : helper.GetLatitudeLongitudeFromPoint(pivot);
                 helper.ScaleFactor = helper.ActualScale * zoomFactor;
                 helper.TransTransform = helper.CalculateTranslate(pivot.X, pivot.Y, latLng);
                 this.Refresh();

@@ -115,6 +115,28 @@ namespace Syncfusion.Maui.Maps.Tests
         }
 
         [Fact]
+        public void PlainPointsFillThePlotAreaAndZoomAboutThePivot()
+        {
+            var layer = new MapShapeLayer
+            {
+                GeometryType = MapGeometryType.Points,
+                ShapesSource = TestMaps.Source("""
+                    {"type":"FeatureCollection","features":[{"type":"Feature","properties":{},
+                     "geometry":{"type":"Polygon","coordinates":[[[0,0],[1000,0],[1000,500],[0,500],[0,0]]]}}]}
+                    """),
+                ZoomPanBehavior = new MapZoomPanBehavior(),
+                EnableZoomingAnimation = false,
+            };
+            var (maps, _) = TestMaps.Show(layer);
+            Assert.Equal(new RectF(0, 100, 400, 200), layer.ShapeHelper.Segments[0].Path.Bounds, new MarkerTests.RectComparer());
+
+            var listener = maps.PlotArea.MapPanZoomListener;
+            listener.OnPinch(new PinchEventArgs(GestureStatus.Started, new Point(100, 100), 0, 1));
+            listener.OnPinch(new PinchEventArgs(GestureStatus.Running, new Point(100, 100), 0, 2));
+            Assert.Equal(new RectF(-100, 100, 800, 400), layer.ShapeHelper.Segments[0].Path.Bounds, new MarkerTests.RectComparer());
+        }
+
+        [Fact]
         public void AZoomReportsTheCentreItKept()
         {
             var (layer, _, _) = Show(new MapZoomPanBehavior());
