@@ -158,9 +158,6 @@ namespace Syncfusion.Maui.Core.Hosting
         /// <inheritdoc/>
         public bool AutoStartTicker { get; set; } = true;
 
-        /// <summary>Gets a value indicating whether any animation is running.</summary>
-        public bool IsRunning => this.animations.Count > 0;
-
         /// <inheritdoc/>
         public void Add(Microsoft.Maui.Animations.Animation animation)
         {

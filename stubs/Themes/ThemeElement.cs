@@ -37,36 +37,23 @@ namespace Syncfusion.Maui.Themes
                 {
                     if (setter.Value is Microsoft.Maui.Controls.Internals.DynamicResource dynamicResource)
                     {
-                        target.SetDynamicResource(setter.Property, dynamicResource.Key);
+                        // The value is set now, and again whenever the key changes in the tree the
+                        // element joins.
                         if (Application.Current.Resources.TryGetValue(dynamicResource.Key, out var resource))
                         {
                             target.SetValue(setter.Property, resource);
                         }
+
+                        target.SetDynamicResource(setter.Property, dynamicResource.Key);
                     }
-                    else if (setter.Value is BindableObject themed && setter.Value is IThemeElement)
+                    else if (setter.Value is not Element)
                     {
-                        target.SetValue(setter.Property, CloneThemed(themed));
-                    }
-                    else
-                    {
+                        // An element value (a nested label style) would be shared by every
+                        // element styled, so only plain values are set.
                         target.SetValue(setter.Property, setter.Value);
                     }
                 }
             }
-        }
-
-        private static object CloneThemed(BindableObject source)
-        {
-            var copy = (BindableObject)Activator.CreateInstance(source.GetType());
-            foreach (var field in source.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy))
-            {
-                if (field.GetValue(null) is BindableProperty property && !property.IsReadOnly && source.IsSet(property))
-                {
-                    copy.SetValue(property, source.GetValue(property));
-                }
-            }
-
-            return copy;
         }
     }
 }
