@@ -42,9 +42,17 @@ namespace Syncfusion.Maui.Maps.Tests
         [InlineData(LegendPlacement.Right)]
         public void PlacementPutsTheLegendOnItsSide(LegendPlacement placement)
         {
-            var (maps, host) = TestMaps.Show(LayerWithMappings(new MapLegend { Placement = placement }));
+            var layer = LayerWithMappings(new MapLegend { Placement = placement });
+            ((System.Collections.ObjectModel.ObservableCollection<MapMarker>)layer.Markers).Add(new MapMarker { Latitude = 5, Longitude = 5 });
+            var (maps, host) = TestMaps.Show(layer);
             var legendBounds = AbsoluteLayout.GetLayoutBounds(host.Find<SfLegend>().Single());
             var plotBounds = AbsoluteLayout.GetLayoutBounds(maps.PlotArea);
+
+            // Shapes and markers alike are drawn once moved to the plot area's place.
+            string offset = plotBounds.Location == Point.Zero ? "/>" : $"matrix(1,0,0,1,{plotBounds.X:0.##},{plotBounds.Y:0.##})";
+            var drawn = host.DrawSvg().Split('\n').Where(line => line.StartsWith("<path")).ToList();
+            Assert.Equal(6, drawn.Count);
+            Assert.All(drawn, line => Assert.Contains(offset, line));
 
             bool isVertical = placement is LegendPlacement.Left or LegendPlacement.Right;
             Assert.InRange(isVertical ? legendBounds.Width : legendBounds.Height, 1, 100);
