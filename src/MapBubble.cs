@@ -19,7 +19,11 @@ namespace Syncfusion.Maui.Maps
 
         internal PointF MidPoint { get; set; }
 
-        internal bool IsInsideView { get; set; }
+        /// <summary>
+        /// Gets or sets a value indicating whether the bubble is drawn; like its segment, it is
+        /// inside the view from the start.
+        /// </summary>
+        internal bool IsInsideView { get; set; } = true;
 
         internal bool IsBubbleHovered { get; set; }
     }

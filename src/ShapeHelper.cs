@@ -369,7 +369,7 @@ namespace Syncfusion.Maui.Maps
 								}
 								else
 								{
-									this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleColorValue = propertyAccessor.GetValue(enumerator.Current), MidPoint = this.Segments[index].MidPoint, IsInsideView = this.Segments[index].IsInsideView });
+									this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleColorValue = propertyAccessor.GetValue(enumerator.Current), MidPoint = this.Segments[index].MidPoint });
 								}
 								this.MapBubbleCollection[index].BubbleFill = this.GetBubbleFill(this.MapBubbleCollection[index], shapeLayer);
 							}
@@ -412,7 +412,7 @@ namespace Syncfusion.Maui.Maps
 								}
 								else
 								{
-									this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = Convert.ToDouble(propertyAccessor.GetValue(enumerator.Current)), MidPoint = this.Segments[index].MidPoint, IsInsideView = this.Segments[index].IsInsideView });
+									this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = Convert.ToDouble(propertyAccessor.GetValue(enumerator.Current)), MidPoint = this.Segments[index].MidPoint });
 								}
 							}
 						} while (enumerator.MoveNext());
@@ -642,7 +642,7 @@ namespace Syncfusion.Maui.Maps
 
 							if (shapeLayer.ShowBubbles)
 							{
-								MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = Convert.ToDouble(bubbleSizePropertyAccessor?.GetValue(enumerator.Current)), BubbleColorValue = bubbleColorPropertyAccessor?.GetValue(enumerator.Current), MidPoint = segment.MidPoint, IsInsideView = segment.IsInsideView });
+								MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = Convert.ToDouble(bubbleSizePropertyAccessor?.GetValue(enumerator.Current)), BubbleColorValue = bubbleColorPropertyAccessor?.GetValue(enumerator.Current), MidPoint = segment.MidPoint });
 							}
 						}
 					} while (enumerator.MoveNext());
@@ -673,7 +673,7 @@ namespace Syncfusion.Maui.Maps
 
 				if (shapeLayer.ShowBubbles)
 				{
-					this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = this.GetBubbleSize(item,shapeLayer), BubbleColorValue = this.GetBubbleColor(item,shapeLayer), MidPoint = segment.MidPoint, IsInsideView = segment.IsInsideView });
+					this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = this.GetBubbleSize(item,shapeLayer), BubbleColorValue = this.GetBubbleColor(item,shapeLayer), MidPoint = segment.MidPoint });
 					this.CalculateSizeRatio(shapeLayer);
 					this.UpdateBubbleWidth(shapeLayer);
 					this.UpdateBubbleFill(this.MapBubbleCollection[index], shapeLayer);
@@ -714,7 +714,7 @@ namespace Syncfusion.Maui.Maps
 
 				if (shapeLayer.ShowBubbles)
 				{
-					this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = this.GetBubbleSize(item, shapeLayer), BubbleColorValue = this.GetBubbleColor(item, shapeLayer), MidPoint = segment.MidPoint, IsInsideView = segment.IsInsideView });
+					this.MapBubbleCollection.Add(index, new MapBubble() { Index = index, BubbleSize = this.GetBubbleSize(item, shapeLayer), BubbleColorValue = this.GetBubbleColor(item, shapeLayer), MidPoint = segment.MidPoint });
 					this.CalculateSizeRatio(shapeLayer);
 					this.UpdateBubbleWidth(shapeLayer);
 					this.UpdateBubbleFill(this.MapBubbleCollection[index], shapeLayer);
