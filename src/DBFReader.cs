@@ -1,6 +1,5 @@
 using System.Buffers.Binary;
 using System.Text;
-using Syncfusion.Maui.Core.Internals;
 
 namespace Syncfusion.Maui.Maps
 {
@@ -49,15 +48,7 @@ namespace Syncfusion.Maui.Maps
         /// </summary>
         internal void ReadFromWeb(Uri uri)
         {
-            try
-            {
-                using var stream = StreamExt.GetURIStream(uri).Result;
-                this.ReadFromStream(stream);
-            }
-            catch (AggregateException)
-            {
-                // The rows stay empty.
-            }
+            ShapeReader.ReadFromWeb(uri, this.ReadFromStream);
         }
     }
 }

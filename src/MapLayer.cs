@@ -628,6 +628,19 @@ namespace Syncfusion.Maui.Maps
         /// </summary>
         /// <param name="e">Accept the values of <see cref="PointerEventArgs"/>.</param>
         /// <returns>Returns whether a tooltip was shown.</returns>
+        internal bool TapMarker(PointerEventArgs e)
+        {
+            // The marker drawn on top at the tap raises MarkerSelected and shows its tooltip.
+            MapMarker marker = Markers?.LastOrDefault(item => item.IsInsideView && item.Bounds.Contains((PointF)e.TouchPoint));
+            if (marker != null)
+            {
+                SelectMarker(e);
+                RaiseOnMarkerSelectionChanged(marker);
+            }
+
+            return marker != null;
+        }
+
         internal bool SelectMarker(PointerEventArgs e)
         {
             if (Markers != null && Markers.Any())

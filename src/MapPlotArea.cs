@@ -23,8 +23,7 @@ namespace Syncfusion.Maui.Maps
         {
             this.maps = maps;
             this.MapTileLayerLayout = new AbsoluteLayout();
-            AbsoluteLayout.SetLayoutBounds(this.MapTileLayerLayout, new Rect(0, 0, 1, 1));
-            AbsoluteLayout.SetLayoutFlags(this.MapTileLayerLayout, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.All);
+            Fill(this.MapTileLayerLayout);
             this.MapRendererView = new MapRenderer(canvas => this.DrawShapeLayer(canvas, false));
             this.BubbleRendererView = new MapRenderer(canvas => this.DrawShapeLayer(canvas, true));
             this.SubShapeLayerRendererView = new MapRenderer(canvas => this.ForEachShapeSublayer(sublayer => sublayer.DrawSublayers(canvas)));
@@ -99,8 +98,7 @@ namespace Syncfusion.Maui.Maps
             foreach (var layout in new[] { newLayer?.ElementLayout, newLayer?.MapTooltipLayout }.OfType<AbsoluteLayout>())
             {
                 // Marker views and the tooltip are placed in plot-area coordinates.
-                AbsoluteLayout.SetLayoutBounds(layout, new Rect(0, 0, 1, 1));
-                AbsoluteLayout.SetLayoutFlags(layout, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.All);
+                Fill(layout);
             }
 
             this.MapPanZoomListener = new MapZoomPanListener(newLayer is MapTileLayer);
@@ -116,6 +114,15 @@ namespace Syncfusion.Maui.Maps
 
             this.MapPanZoomListener.ZoomChanged += this.OnZoomChanged;
             this.MapPanZoomListener.PanChanged += this.OnPanChanged;
+        }
+
+        /// <summary>
+        /// Makes a view of the plot area take its whole size.
+        /// </summary>
+        internal static void Fill(BindableObject view)
+        {
+            AbsoluteLayout.SetLayoutBounds(view, new Rect(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(view, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.All);
         }
 
         /// <summary>

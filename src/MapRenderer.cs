@@ -12,8 +12,7 @@ namespace Syncfusion.Maui.Maps
             this.drawAction = drawAction;
             this.Drawable = this;
             this.InputTransparent = true;
-            AbsoluteLayout.SetLayoutBounds(this, new Rect(0, 0, 1, 1));
-            AbsoluteLayout.SetLayoutFlags(this, Microsoft.Maui.Layouts.AbsoluteLayoutFlags.All);
+            MapPlotArea.Fill(this);
         }
 
         /// <summary>

@@ -614,13 +614,7 @@ namespace Syncfusion.Maui.Maps
                 bool isCurrentSegment = false;
                 bool isCurrentBubble = false;
                 helper.CheckCurrentElement(ref isCurrentSegment, ref isCurrentBubble, e);
-                MapMarker marker = this.Markers?.LastOrDefault(item => item.IsInsideView && item.Bounds.Contains((PointF)e.TouchPoint));
-                if (marker != null)
-                {
-                    this.SelectMarker(e);
-                    this.RaiseOnMarkerSelectionChanged(marker);
-                }
-                else
+                if (!this.TapMarker(e))
                 {
                     if (this.EnableSelection)
                     {

@@ -207,13 +207,7 @@ namespace Syncfusion.Maui.Maps
         {
             if (e.Action == PointerActions.Released)
             {
-                MapMarker marker = this.Markers?.LastOrDefault(item => item.IsInsideView && item.Bounds.Contains((PointF)e.TouchPoint));
-                if (marker != null)
-                {
-                    this.SelectMarker(e);
-                    this.RaiseOnMarkerSelectionChanged(marker);
-                }
-
+                this.TapMarker(e);
                 this.RaiseOnTapped(e.TouchPoint);
                 isTouchHandled = true;
             }

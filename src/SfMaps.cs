@@ -145,24 +145,26 @@ namespace Syncfusion.Maui.Maps
             {
                 double share = ((ILegend)legend).ItemsMaximumHeightRequest();
                 Size desired = ((IView)this.legendView).Measure(width, height);
+                double legendWidth = Math.Min(desired.Width, width * share);
+                double legendHeight = Math.Min(desired.Height, height * share);
                 Rect legendBounds;
                 switch (legend.Placement)
                 {
                     case LegendPlacement.Top:
-                        legendBounds = new Rect(0, 0, width, Math.Min(desired.Height, height * share));
-                        plotArea = new Rect(0, legendBounds.Height, width, height - legendBounds.Height);
+                        legendBounds = new Rect(0, 0, width, legendHeight);
+                        plotArea = new Rect(0, legendHeight, width, height - legendHeight);
                         break;
                     case LegendPlacement.Left:
-                        legendBounds = new Rect(0, 0, Math.Min(desired.Width, width * share), height);
-                        plotArea = new Rect(legendBounds.Width, 0, width - legendBounds.Width, height);
+                        legendBounds = new Rect(0, 0, legendWidth, height);
+                        plotArea = new Rect(legendWidth, 0, width - legendWidth, height);
                         break;
                     case LegendPlacement.Right:
-                        legendBounds = new Rect(width - Math.Min(desired.Width, width * share), 0, Math.Min(desired.Width, width * share), height);
-                        plotArea = new Rect(0, 0, width - legendBounds.Width, height);
+                        legendBounds = new Rect(width - legendWidth, 0, legendWidth, height);
+                        plotArea = new Rect(0, 0, width - legendWidth, height);
                         break;
                     default:
-                        legendBounds = new Rect(0, height - Math.Min(desired.Height, height * share), width, Math.Min(desired.Height, height * share));
-                        plotArea = new Rect(0, 0, width, height - legendBounds.Height);
+                        legendBounds = new Rect(0, height - legendHeight, width, legendHeight);
+                        plotArea = new Rect(0, 0, width, height - legendHeight);
                         break;
                 }
 

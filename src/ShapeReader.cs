@@ -28,7 +28,8 @@ namespace Syncfusion.Maui.Maps
                 if (feature.TryGetProperty("geometry", out var geometry) && geometry.ValueKind == JsonValueKind.Object)
                 {
                     var coordinates = geometry.GetProperty("coordinates");
-                    switch (geometry.GetProperty("type").GetString())
+                    string type = geometry.GetProperty("type").GetString();
+                    switch (type)
                     {
                         case "Point":
                             record.ShapeType = MapShapeType.Point;
@@ -48,7 +49,7 @@ namespace Syncfusion.Maui.Maps
                             break;
                         case "MultiLineString":
                         case "Polygon":
-                            record.ShapeType = geometry.GetProperty("type").GetString() == "Polygon" ? MapShapeType.Polygon : MapShapeType.PolyLine;
+                            record.ShapeType = type == "Polygon" ? MapShapeType.Polygon : MapShapeType.PolyLine;
                             foreach (var line in coordinates.EnumerateArray())
                             {
                                 AddPart(record, line.EnumerateArray());
@@ -109,14 +110,23 @@ namespace Syncfusion.Maui.Maps
         /// </summary>
         internal void ReadFromWeb(Uri uri)
         {
+            ReadFromWeb(uri, this.ReadFromStream);
+        }
+
+        /// <summary>
+        /// Downloads a URI and reads it; a failed download reads nothing, as a GeoJSON URI that
+        /// fails does.
+        /// </summary>
+        internal static void ReadFromWeb(Uri uri, Action<Stream> read)
+        {
             try
             {
                 using var stream = StreamExt.GetURIStream(uri).Result;
-                this.ReadFromStream(stream);
+                read(stream);
             }
             catch (AggregateException)
             {
-                // The shapes stay empty, as they do for a GeoJSON URI that fails.
+                // Nothing is read.
             }
         }
 

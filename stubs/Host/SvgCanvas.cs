@@ -193,12 +193,16 @@ namespace Syncfusion.Maui.Core.Hosting
         }
 
         /// <inheritdoc/>
-        public SizeF GetStringSize(string value, IFont font, float fontSize) => new(value.Length * fontSize * 0.6f, fontSize * 1.2f);
+        public SizeF GetStringSize(string value, IFont font, float fontSize) => Syncfusion.Maui.Graphics.Internals.TextMeasureExtensions.Measure(value, fontSize, FontAttributes.None, null);
 
         /// <inheritdoc/>
         public SizeF GetStringSize(string value, IFont font, float fontSize, HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment) => this.GetStringSize(value, font, fontSize);
 
-        private static string F(double value) => value.ToString("0.##", CultureInfo.InvariantCulture) is "-0" ? "0" : value.ToString("0.##", CultureInfo.InvariantCulture);
+        private static string F(double value)
+        {
+            string text = value.ToString("0.##", CultureInfo.InvariantCulture);
+            return text == "-0" ? "0" : text;
+        }
 
         private static string Hex(Color color) => color == null ? "none" : color.ToArgbHex().Length == 9 ? "#" + color.ToArgbHex()[3..] : color.ToArgbHex();
 
