@@ -624,10 +624,9 @@ namespace Syncfusion.Maui.Maps
         }
 
         /// <summary>
-        /// Shows the tooltip for the topmost marker at the touch point.
+        /// Raises MarkerSelected for the topmost marker at the touch point and shows its tooltip.
         /// </summary>
-        /// <param name="e">Accept the values of <see cref="PointerEventArgs"/>.</param>
-        /// <returns>Returns whether a tooltip was shown.</returns>
+        /// <returns>Returns whether a marker was tapped.</returns>
         internal bool TapMarker(PointerEventArgs e)
         {
             // The marker drawn on top at the tap raises MarkerSelected and shows its tooltip.
@@ -641,6 +640,11 @@ namespace Syncfusion.Maui.Maps
             return marker != null;
         }
 
+        /// <summary>
+        /// Shows the tooltip for the topmost marker at the touch point.
+        /// </summary>
+        /// <param name="e">Accept the values of <see cref="PointerEventArgs"/>.</param>
+        /// <returns>Returns whether a tooltip was shown.</returns>
         internal bool SelectMarker(PointerEventArgs e)
         {
             if (Markers != null && Markers.Any())
@@ -1063,9 +1067,11 @@ namespace Syncfusion.Maui.Maps
                         layer.Maps.PlotArea.MapPanZoomListener.AllowDoubleTapZoom = zoomPanBehavior.EnableDoubleTapZooming;
                         layer.Maps.PlotArea.MapPanZoomListener.MinZoomFactor = zoomPanBehavior.MinZoomLevel;
                         layer.Maps.PlotArea.MapPanZoomListener.MaxZoomFactor = zoomPanBehavior.MaxZoomLevel;
+                        layer.PivotIsLatLng = true;
 #pragma warning disable CS0618 // Type or member is obsolete
                         layer.Maps.PlotArea.MapPanZoomListener.ZoomTo(zoomLevel);
 #pragma warning restore CS0618 // Type or member is obsolete
+                        layer.PivotIsLatLng = false;
                     }
                     else
                     {

@@ -954,8 +954,8 @@ namespace Syncfusion.Maui.Maps
 		}
 
 		/// <summary>
-		/// Handles a tap or click with selection enabled. Tapping the selected segment again
-		/// toggles it off. Otherwise the segment under the point is selected, or toggled in
+		/// Handles a tap or click with selection enabled. Tapping the last selected segment again
+		/// toggles its selection. Otherwise the segment under the point is selected, or toggled in
 		/// Multiple mode. isInternallyUpdate is raised around each SelectedItems edit so the
 		/// collection-change handler can tell these edits apart from user code.
 		/// </summary>
@@ -972,7 +972,20 @@ namespace Syncfusion.Maui.Maps
 					this.RaiseOnShapeSelectionChanged(this.CurrentSelectedSegment, isSelected, shapeLayer);
 					this.CurrentClickedShapeSegment = this.CurrentSelectedSegment;
 					this.isInternallyUpdate = true;
-					shapeLayer.SelectedItems.Remove(this.CurrentSelectedSegment.Data);
+					if (isSelected)
+					{
+						shapeLayer.SelectedItems.Add(this.CurrentSelectedSegment.Data);
+						if (shapeLayer.SelectionMode == MapSelectionMode.Multiple)
+						{
+							this.SelectedSegments.Add(this.CurrentSelectedSegment);
+						}
+					}
+					else
+					{
+						shapeLayer.SelectedItems.Remove(this.CurrentSelectedSegment.Data);
+						this.SelectedSegments.Remove(this.CurrentSelectedSegment);
+					}
+
 					this.isInternallyUpdate = false;
 				}
 			}

@@ -42,6 +42,11 @@ namespace Syncfusion.Maui.Maps.Tests
             TestMaps.Tap(maps, Sea);
             Assert.Equal(new[] { "B" }, layer.SelectedItems.Select(item => item.ToString()));
             Assert.True(layer.ShapeHelper.Segments[1].IsSelected);
+
+            // A third tap on the same shape selects it again.
+            TestMaps.Tap(maps, InB);
+            TestMaps.Tap(maps, InB);
+            Assert.Equal(new[] { "B" }, layer.SelectedItems.Select(item => item.ToString()));
         }
 
         [Fact]
@@ -62,6 +67,14 @@ namespace Syncfusion.Maui.Maps.Tests
             TestMaps.Tap(maps, InA);
             Assert.Equal(layer.ShapeFill.ToColor(), Fill(layer, 0));
             Assert.Equal(new[] { "B" }, layer.SelectedItems.Select(item => item.ToString()));
+
+            // Toggled on and off again by re-tapping, A can still be selected after B is removed.
+            TestMaps.Tap(maps, InA);
+            Assert.Equal(new[] { "B", "A" }, layer.SelectedItems.Select(item => item.ToString()));
+            TestMaps.Tap(maps, InA);
+            TestMaps.Tap(maps, InB);
+            TestMaps.Tap(maps, InA);
+            Assert.Equal(new[] { "A" }, layer.SelectedItems.Select(item => item.ToString()));
         }
 
         [Fact]

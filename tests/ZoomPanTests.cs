@@ -40,6 +40,10 @@ namespace Syncfusion.Maui.Maps.Tests
             // (0, 267.01) moves twice as far from (200, 200).
             AssertNear(new Point(-200, 334.02), Corner(layer));
             Assert.Equal(266.67, layer.ShapeHelper.Segments[0].Path.Bounds.Width, 0.1);
+
+            // A behaviour set after layout zooms about the centre too.
+            layer.ZoomPanBehavior = new MapZoomPanBehavior { ZoomLevel = 4 };
+            AssertNear(new Point(-600, 468.04), Corner(layer));
         }
 
         [Fact]
