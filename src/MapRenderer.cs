@@ -41,8 +41,13 @@ namespace Syncfusion.Maui.Maps
                     stroke = segment.OldShapeStroke == null ? stroke : Utility.ColorLerp(segment.OldShapeStroke.ToColor(), stroke, value);
                 }
 
-                canvas.FillColor = fill;
-                canvas.FillPath(segment.Path);
+                // Lines are built open and drawn with the stroke alone.
+                if (segment.Path.Closed)
+                {
+                    canvas.FillColor = fill;
+                    canvas.FillPath(segment.Path);
+                }
+
                 canvas.StrokeColor = stroke;
                 canvas.StrokeSize = (float)segment.ShapeStrokeThickness;
                 canvas.DrawPath(segment.Path);

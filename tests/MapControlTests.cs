@@ -29,6 +29,14 @@ namespace Syncfusion.Maui.Maps.Tests
             Assert.Equal(a.Width * 10.05 / 10, a.Height, 0);
             Assert.Equal(300 - a.Bottom, a.Top, 1);
             Assert.Equal(2, host.DrawSvg().Split("<path").Length - 1 - 2);
+
+            // A line is stroked and not filled.
+            var line = TestMaps.Layer("""
+                {"type":"FeatureCollection","features":[{"type":"Feature","properties":{"name":"L"},"geometry":{"type":"LineString","coordinates":[[0,0],[10,10],[20,0]]}}]}
+                """);
+            string svg = TestMaps.Show(line).Host.DrawSvg();
+            Assert.Equal(1, svg.Split("<path").Length - 1);
+            Assert.Contains("fill=\"none\"", svg);
         }
 
         [Fact]

@@ -26,9 +26,11 @@ namespace Syncfusion.Maui.Maps.Tests
             var lines = new MapLineLayer { Lines = { new MapLine { From = new MapLatLng(0, 0), To = new MapLatLng(10, 30), Stroke = Colors.Red } } };
             var arcs = new MapArcLayer { Arcs = { new MapArc { From = new MapLatLng(0, 0), To = new MapLatLng(0, 30) } } };
             var polygons = new MapPolygonLayer { Polygons = { new MapPolygon { Points = { new MapLatLng(0, 0), new MapLatLng(10, 0), new MapLatLng(0, 15) }, Fill = Colors.Yellow } } };
-            var (_, _, host) = Show(lines, arcs, polygons);
+            var circles = new MapCircleLayer { Circles = { new MapCircle { Center = new MapLatLng(5, 15), Radius = 100 } } };
+            var (_, _, host) = Show(lines, arcs, polygons, circles);
 
             string svg = host.DrawSvg();
+            Assert.Contains("fill=\"#6750A4\" fill-opacity=\"0.25\"", svg);
             Assert.Contains("<path d=\"M0,267.01 L400,132.99\" fill=\"none\" stroke=\"#FF0000\"", svg);
             Assert.Contains("<path d=\"M0,267.01 Q200,67.01 400,267.01\"", svg);
             Assert.Contains("<path d=\"M0,267.01 L0,132.99 L200,267.01 Z\" fill=\"#FFFF00\"", svg);

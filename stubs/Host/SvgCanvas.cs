@@ -134,7 +134,7 @@ namespace Syncfusion.Maui.Core.Hosting
         public void DrawString(string value, float x, float y, HorizontalAlignment horizontalAlignment)
         {
             string anchor = horizontalAlignment == HorizontalAlignment.Center ? "middle" : horizontalAlignment == HorizontalAlignment.Right ? "end" : "start";
-            this.body.Append(CultureInfo.InvariantCulture, $"<text x=\"{F(x)}\" y=\"{F(y)}\" font-size=\"{F(this.state.FontSize)}\" text-anchor=\"{anchor}\" fill=\"{Hex(this.state.FontColor)}\"{this.Common()}>{System.Security.SecurityElement.Escape(value)}</text>\n");
+            this.body.Append(CultureInfo.InvariantCulture, $"<text x=\"{F(x)}\" y=\"{F(y)}\" font-size=\"{F(this.state.FontSize)}\" text-anchor=\"{anchor}\" fill=\"{Hex(this.state.FontColor)}\"{Opacity("fill", this.state.FontColor)}{this.Common()}>{System.Security.SecurityElement.Escape(value)}</text>\n");
         }
 
         /// <inheritdoc/>
@@ -206,6 +206,8 @@ namespace Syncfusion.Maui.Core.Hosting
 
         private static string Hex(Color color) => color == null ? "none" : color.ToArgbHex().Length == 9 ? "#" + color.ToArgbHex()[3..] : color.ToArgbHex();
 
+        private static string Opacity(string paint, Color color) => color != null && color.Alpha < 1 ? $" {paint}-opacity=\"{F(color.Alpha)}\"" : string.Empty;
+
         private static string Rect(float x, float y, float width, float height) => $"x=\"{F(x)}\" y=\"{F(y)}\" width=\"{F(width)}\" height=\"{F(height)}\"";
 
         private static string Ellipse(float x, float y, float width, float height) => $"cx=\"{F(x + (width / 2))}\" cy=\"{F(y + (height / 2))}\" rx=\"{F(width / 2)}\" ry=\"{F(height / 2)}\"";
@@ -244,7 +246,7 @@ namespace Syncfusion.Maui.Core.Hosting
 
         private void Element(string name, string attributes, bool fill)
         {
-            string paint = fill ? $"fill=\"{Hex(this.state.FillColor)}\"" : $"fill=\"none\" stroke=\"{Hex(this.state.StrokeColor)}\" stroke-width=\"{F(this.state.StrokeSize)}\"";
+            string paint = fill ? $"fill=\"{Hex(this.state.FillColor)}\"{Opacity("fill", this.state.FillColor)}" : $"fill=\"none\" stroke=\"{Hex(this.state.StrokeColor)}\"{Opacity("stroke", this.state.StrokeColor)} stroke-width=\"{F(this.state.StrokeSize)}\"";
             if (!fill && this.state.Dashes is { Length: > 0 })
             {
                 paint += $" stroke-dasharray=\"{string.Join(",", this.state.Dashes.Select(dash => F(dash)))}\"";
