@@ -145,7 +145,10 @@ namespace Syncfusion.Maui.Maps
             }
         }
 
-        private void Redraw()
+        /// <summary>
+        /// Rebuilds the shapes' paths and redraws them, once the map has its bounds.
+        /// </summary>
+        internal void Redraw()
         {
             if (this.Maps != null && !this.Maps.PlotAreaBounds.IsEmpty)
             {

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 
 namespace Syncfusion.Maui.Maps
 {
@@ -210,12 +211,20 @@ namespace Syncfusion.Maui.Maps
         /// <summary>
         /// Identifies the <see cref="Points"/> bindable property.
         /// </summary>
-        public static readonly BindableProperty PointsProperty = BindableProperty.Create(nameof(Points), typeof(IList<MapLatLng>), typeof(MapPolygon), null, defaultValueCreator: bindable => new ObservableCollection<MapLatLng>());
+        public static readonly BindableProperty PointsProperty = BindableProperty.Create(nameof(Points), typeof(IList<MapLatLng>), typeof(MapPolygon), null, propertyChanged: OnPointsPropertyChanged, defaultValueCreator: bindable => new ObservableCollection<MapLatLng>());
 
         /// <summary>
         /// Identifies the <see cref="Fill"/> bindable property.
         /// </summary>
         public static readonly BindableProperty FillProperty = BindableProperty.Create(nameof(Fill), typeof(Brush), typeof(MapPolygon), null, defaultValueCreator: bindable => new SolidColorBrush(Color.FromRgba(103, 80, 164, 64)));
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MapPolygon"/> class.
+        /// </summary>
+        public MapPolygon()
+        {
+            OnPointsPropertyChanged(this, null, this.Points);
+        }
 
         /// <summary>
         /// Gets or sets the points.
@@ -260,6 +269,23 @@ namespace Syncfusion.Maui.Maps
 
             return path;
         }
+
+        private static void OnPointsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var polygon = (MapPolygon)bindable;
+            if (oldValue is INotifyCollectionChanged oldPoints)
+            {
+                oldPoints.CollectionChanged -= polygon.OnPointsCollectionChanged;
+            }
+
+            if (newValue is INotifyCollectionChanged newPoints)
+            {
+                newPoints.CollectionChanged += polygon.OnPointsCollectionChanged;
+            }
+        }
+
+        // A change in the points is told as a change of Points, so the layer redraws.
+        private void OnPointsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.OnPropertyChanged(nameof(this.Points));
     }
 
     /// <summary>
@@ -292,7 +318,7 @@ namespace Syncfusion.Maui.Maps
         /// <summary>
         /// Identifies the <see cref="DistanceType"/> bindable property.
         /// </summary>
-        public static readonly BindableProperty DistanceTypeProperty = BindableProperty.Create(nameof(DistanceType), typeof(MapDistanceType), typeof(MapCircleLayer), MapDistanceType.Kilometer);
+        public static readonly BindableProperty DistanceTypeProperty = BindableProperty.Create(nameof(DistanceType), typeof(MapDistanceType), typeof(MapCircleLayer), MapDistanceType.Kilometer, propertyChanged: (bindable, oldValue, newValue) => ((MapCircleLayer)bindable).Redraw());
 
         /// <summary>
         /// Gets the circles.

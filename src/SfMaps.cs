@@ -23,6 +23,10 @@ namespace Syncfusion.Maui.Maps
 
         private readonly SfLegend legendView;
 
+        private MapLegend shownLegend;
+
+        private System.Collections.Specialized.INotifyCollectionChanged shownMappings;
+
         #endregion
 
         #region Constructor
@@ -73,16 +77,35 @@ namespace Syncfusion.Maui.Maps
 
         /// <summary>
         /// Fills the legend with one item per colour mapping of its source and shows it, or hides
-        /// it when the layer has no legend; then lays the map out again.
+        /// it when the layer has no legend; then lays the map out again. It is called again when
+        /// the legend or its mappings change.
         /// </summary>
         internal void UpdateLegend()
         {
             var layer = this.Layer as MapShapeLayer;
             var legend = layer?.Legend;
+            var mappings = legend == null ? null : legend.SourceType == LegendSourceType.Bubble ? layer.BubbleSettings?.ColorMappings : layer.ColorMappings;
+            if (this.shownLegend != null)
+            {
+                this.shownLegend.PropertyChanged -= this.OnLegendSourceChanged;
+            }
+
+            if (this.shownMappings != null)
+            {
+                this.shownMappings.CollectionChanged -= this.OnLegendSourceChanged;
+            }
+
+            this.shownLegend = legend;
+            this.shownMappings = mappings;
             this.legendView.IsVisible = legend != null;
             if (legend != null)
             {
-                var mappings = legend.SourceType == LegendSourceType.Bubble ? layer.BubbleSettings?.ColorMappings : layer.ColorMappings;
+                legend.PropertyChanged += this.OnLegendSourceChanged;
+                if (mappings != null)
+                {
+                    mappings.CollectionChanged += this.OnLegendSourceChanged;
+                }
+
                 ((ILegend)legend).ItemsSource = mappings?.Select(mapping => new LegendItem
                 {
                     Text = mapping.Text,
@@ -135,6 +158,11 @@ namespace Syncfusion.Maui.Maps
 
             maps.PlotArea.SetLayer(oldValue as MapLayer, newValue as MapLayer);
             maps.UpdateLegend();
+        }
+
+        private void OnLegendSourceChanged(object sender, EventArgs e)
+        {
+            this.UpdateLegend();
         }
 
         private void ArrangeMap(double width, double height)

@@ -23,7 +23,8 @@ namespace Syncfusion.Maui.Maps.Tests
         public void ALegendShowsOneItemPerMappingBelowAShrunkPlotArea()
         {
             var legend = new MapLegend { IconType = ShapeType.Rectangle, IconSize = new Size(20, 10) };
-            var (maps, host) = TestMaps.Show(LayerWithMappings(legend));
+            var layer = LayerWithMappings(legend);
+            var (maps, host) = TestMaps.Show(layer);
 
             var items = Items(host).Cast<StackLayout>().ToList();
             Assert.Equal(new[] { "Low", "Mid", "High" }, items.Select(item => ((Label)item.Children[1]).Text));
@@ -34,6 +35,13 @@ namespace Syncfusion.Maui.Maps.Tests
             Assert.InRange(legendBounds.Height, 1, 100);
             Assert.Equal(400 - legendBounds.Height, maps.PlotAreaBounds.Height);
             Assert.Equal(maps.PlotAreaBounds.Height, legendBounds.Top);
+
+            // Mappings added and a placement changed after the map is shown reach the legend.
+            layer.ColorMappings.Add(new EqualColorMapping { Value = "c", Color = Colors.Black, Text = "Top" });
+            legend.Placement = LegendPlacement.Top;
+            Assert.Equal("Top", ((Label)((StackLayout)Items(host)[3]).Children[1]).Text);
+            Assert.Equal(0, AbsoluteLayout.GetLayoutBounds(host.Find<SfLegend>().Single()).Top);
+            Assert.Equal(legendBounds.Height, AbsoluteLayout.GetLayoutBounds(maps.PlotArea).Top);
         }
 
         [Theory]
@@ -74,9 +82,11 @@ namespace Syncfusion.Maui.Maps.Tests
                     return label;
                 }),
             };
-            var (_, host) = TestMaps.Show(LayerWithMappings(legend));
+            var layer = LayerWithMappings(legend);
+            var (_, host) = TestMaps.Show(layer);
+            layer.BubbleSettings.ColorMappings.Add(new EqualColorMapping { Value = "y", Color = Colors.Black, Text = "Big" });
 
-            Assert.Equal(new[] { "Bubble" }, Items(host).Cast<Label>().Select(label => label.Text));
+            Assert.Equal(new[] { "Bubble", "Big" }, Items(host).Cast<Label>().Select(label => label.Text));
         }
 
         [Fact]

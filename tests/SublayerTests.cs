@@ -40,13 +40,17 @@ namespace Syncfusion.Maui.Maps.Tests
         public void ItemsAddedOrChangedAreRedrawn()
         {
             var lines = new MapLineLayer();
-            var (_, _, host) = Show(lines);
+            var polygon = new MapPolygon { Points = { new MapLatLng(0, 0), new MapLatLng(10, 0), new MapLatLng(0, 15) } };
+            var (_, _, host) = Show(lines, new MapPolygonLayer { Polygons = { polygon } });
             var line = new MapLine { From = new MapLatLng(0, 0), To = new MapLatLng(0, 15) };
             lines.Lines.Add(line);
             Assert.Contains("M0,267.01 L200,267.01", host.DrawSvg());
 
             line.To = new MapLatLng(0, 30);
             Assert.Contains("M0,267.01 L400,267.01", host.DrawSvg());
+
+            polygon.Points.Add(new MapLatLng(10, 30));
+            Assert.Contains("M0,267.01 L0,132.99 L200,267.01 L400,132.99 Z", host.DrawSvg());
         }
 
         [Fact]
@@ -73,15 +77,15 @@ namespace Syncfusion.Maui.Maps.Tests
         public void ACircleRadiusIsItsDistanceInPixelsAtItsLatitude()
         {
             var circle = new MapCircle { Center = new MapLatLng(5, 15), Radius = 100 };
-            var (_, _, _) = Show(new MapCircleLayer { Circles = { circle } });
+            var circles = new MapCircleLayer { Circles = { circle } };
+            Show(circles);
 
             // 30 degrees span 400 pixels; 100 km are 100000 / (111319.49 cos 5°) degrees.
             double expected = 100000 / (111319.49 * Math.Cos(5 * Math.PI / 180)) * 400 / 30;
             Assert.Equal(expected * 2, Diameter(circle), 0.1);
 
-            var miles = new MapCircle { Center = new MapLatLng(5, 15), Radius = 100 };
-            Show(new MapCircleLayer { DistanceType = MapDistanceType.Mile, Circles = { miles } });
-            Assert.Equal(expected * 2 * 1.609344, Diameter(miles), 0.1);
+            circles.DistanceType = MapDistanceType.Mile;
+            Assert.Equal(expected * 2 * 1.609344, Diameter(circle), 0.1);
         }
 
         [Fact]
