@@ -22,6 +22,10 @@ namespace Syncfusion.Maui.Maps.Tests
             application.Resources["SfMapsBubbleHoverStroke"] = Colors.Blue;
             application.Resources["SfMapsTooltipBackground"] = Colors.Yellow;
             application.Resources["SfMapsMarkerIconFillColor"] = Colors.Pink;
+            application.Resources["SfMapsDataLabelTextColor"] = Colors.Purple;
+            application.Resources["SfMapsDataLabelTextFontSize"] = 20d;
+            application.Resources["SfMapsTooltipTextColor"] = Colors.Orange;
+            application.Resources["SfMapsTooltipTextFontSize"] = 16d;
             Application.Current = application;
             try
             {
@@ -31,6 +35,18 @@ namespace Syncfusion.Maui.Maps.Tests
                 Assert.Equal(Colors.Yellow, new MapTooltipSettings().Background.ToColor());
                 Assert.Equal(Colors.Pink, new MapMarker().IconFill.ToColor());
                 Assert.Equal(Color.FromArgb("#6750A4"), new MapLine().Stroke.ToColor());
+
+                // The nested label styles' keys reach the data labels and the tooltip's text.
+                var layer = TestMaps.Layer();
+                layer.ShowDataLabels = true;
+                layer.ShowShapeTooltip = true;
+                layer.DataLabelSettings.DataLabelPath = "Name";
+                layer.DataSource = TestMaps.Countries(new Country { Name = "A" });
+                var (maps, host) = TestMaps.Show(layer);
+                Assert.Matches("<text [^>]*font-size=\"20\"[^>]*fill=\"#800080\"[^>]*>A</text>", host.DrawSvg());
+                TestMaps.Tap(maps, new Point(66, 200));
+                var label = (Label)layer.MapTooltip.Content;
+                Assert.Equal((Colors.Orange, 16d), (label.TextColor, label.FontSize));
             }
             finally
             {

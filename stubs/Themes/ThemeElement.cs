@@ -37,23 +37,39 @@ namespace Syncfusion.Maui.Themes
                 {
                     if (setter.Value is Microsoft.Maui.Controls.Internals.DynamicResource dynamicResource)
                     {
-                        // The value is set now, and again whenever the key changes in the tree the
-                        // element joins.
-                        if (Application.Current.Resources.TryGetValue(dynamicResource.Key, out var resource))
+                        SetDynamicResource(target, setter.Property, dynamicResource.Key);
+                    }
+                    else if (setter.Value is Element nested)
+                    {
+                        // A nested element (a label style) would be shared by every element
+                        // styled, so each gets its own copy with the nested element's dynamic
+                        // resources, which MAUI keeps in an internal table.
+                        var copy = (Element)Activator.CreateInstance(nested.GetType());
+                        var resources = (System.Collections.IDictionary)typeof(Element).GetProperty("DynamicResources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(nested);
+                        foreach (System.Collections.DictionaryEntry resource in resources)
                         {
-                            target.SetValue(setter.Property, resource);
+                            SetDynamicResource(copy, (BindableProperty)resource.Key, (string)((System.Runtime.CompilerServices.ITuple)resource.Value)[0]);
                         }
 
-                        target.SetDynamicResource(setter.Property, dynamicResource.Key);
+                        target.SetValue(setter.Property, copy);
                     }
-                    else if (setter.Value is not Element)
+                    else
                     {
-                        // An element value (a nested label style) would be shared by every
-                        // element styled, so only plain values are set.
                         target.SetValue(setter.Property, setter.Value);
                     }
                 }
             }
+        }
+
+        // The value is set now, and again whenever the key changes in the tree the element joins.
+        private static void SetDynamicResource(Element target, BindableProperty property, string key)
+        {
+            if (Application.Current.Resources.TryGetValue(key, out var resource))
+            {
+                target.SetValue(property, resource);
+            }
+
+            target.SetDynamicResource(property, key);
         }
     }
 }
