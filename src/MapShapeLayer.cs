@@ -579,7 +579,15 @@ namespace Syncfusion.Maui.Maps
 
         internal override bool CanAddTooltipLayout()
         {
-            return this.ShowShapeTooltip || this.ShowBubbleTooltip || this.ShowMarkerTooltip;
+            return this.ShowShapeTooltip || this.ShowBubbleTooltip || this.ShowMarkerTooltip || HasSublayerTooltip(this);
+        }
+
+        /// <summary>
+        /// Whether a shape sublayer of the layer shows tooltips, which the layer's tooltip layout holds.
+        /// </summary>
+        internal static bool HasSublayerTooltip(MapLayer layer)
+        {
+            return layer.Sublayers.OfType<MapShapeSublayer>().Any(sublayer => sublayer.ShowShapeTooltip || sublayer.ShowBubbleTooltip);
         }
 
         internal override bool CanRemoveTooltipLayout()
@@ -603,53 +611,100 @@ namespace Syncfusion.Maui.Maps
         }
 
         /// <summary>
-        /// Handles a pointer event: a release taps a marker, or selects a shape and shows the
-        /// shape's or bubble's tooltip; a mouse move hovers; leaving resets the hover.
+        /// Handles a pointer event on the layer's shapes and its shape sublayers' shapes.
         /// </summary>
         internal override void OnTouchListener(PointerEventArgs e, ref bool isTouchHandled)
         {
-            var helper = this.ShapeHelper;
+            OnShapesTouch(this, e);
+            isTouchHandled = e.Action == PointerActions.Released;
+        }
+
+        /// <summary>
+        /// Hands a pointer event to the shapes under it. Shape sublayers are drawn over the main
+        /// shapes, the last on top, so the last sublayer with a shape or bubble under the point
+        /// handles it, else the main shape layer; the other layers drop their tapped and hovered
+        /// shapes. A release taps a marker first, and raises Tapped.
+        /// </summary>
+        internal static void OnShapesTouch(MapLayer layer, PointerEventArgs e)
+        {
+            var shapeLayers = layer.Sublayers.OfType<MapShapeSublayer>().Reverse<IShapeLayer>().ToList();
+            var target = shapeLayers.FirstOrDefault(shapeLayer => IsUnderPoint(shapeLayer, e.TouchPoint)) ?? layer as IShapeLayer;
+            if (layer is MapShapeLayer mainLayer)
+            {
+                shapeLayers.Add(mainLayer);
+            }
+
+            bool isMarkerTapped = e.Action == PointerActions.Released && layer.TapMarker(e);
+            foreach (var shapeLayer in shapeLayers)
+            {
+                OnShapeTouch(shapeLayer, GetShapeHelper((BindableObject)shapeLayer), e, shapeLayer == target, isMarkerTapped);
+            }
+
             if (e.Action == PointerActions.Released)
+            {
+                layer.RaiseOnTapped(e.TouchPoint);
+            }
+        }
+
+        /// <summary>
+        /// Handles a pointer event on one layer's shapes: a release that tapped no marker selects
+        /// a shape and shows the shape's or bubble's tooltip; a mouse move hovers; leaving, or
+        /// moving onto another layer's shape, resets the hover.
+        /// </summary>
+        private static void OnShapeTouch(IShapeLayer shapeLayer, ShapeHelper helper, PointerEventArgs e, bool isTarget, bool isMarkerTapped)
+        {
+            bool isMouseMove = e.Action == PointerActions.Moved && e.PointerDeviceType == PointerDeviceType.Mouse;
+            if (e.Action == PointerActions.Released && !isTarget)
+            {
+                // The tooltip is shared, so a later tap here shows it anew.
+                helper.CurrentClickedShapeSegment = null;
+                helper.CurrentClickedBubble = null;
+            }
+            else if (e.Action == PointerActions.Released)
             {
                 bool isCurrentSegment = false;
                 bool isCurrentBubble = false;
                 helper.CheckCurrentElement(ref isCurrentSegment, ref isCurrentBubble, e);
-                if (!this.TapMarker(e))
+                if (!isMarkerTapped)
                 {
-                    if (this.EnableSelection)
+                    if (shapeLayer.EnableSelection)
                     {
-                        helper.SelectionEnable(ref isCurrentSegment, this, e);
+                        helper.SelectionEnable(ref isCurrentSegment, shapeLayer, e);
                     }
                     else
                     {
-                        helper.SelectionDisable(ref isCurrentSegment, this, e);
+                        helper.SelectionDisable(ref isCurrentSegment, shapeLayer, e);
                     }
 
-                    if (helper.CurrentClickedBubble != null && helper.CanShowTooltip(ActiveElement.Bubble, this))
+                    if (helper.CurrentClickedBubble != null && helper.CanShowTooltip(ActiveElement.Bubble, shapeLayer))
                     {
-                        this.ShowTooltip(ActiveElement.Bubble, e.TouchPoint, isCurrentBubble, null, helper.CurrentClickedBubble);
+                        helper.ShowTooltip(ActiveElement.Bubble, e.TouchPoint, isCurrentBubble, shapeLayer, null, helper.CurrentClickedBubble);
                     }
-                    else if (helper.CurrentClickedShapeSegment != null && helper.CanShowTooltip(ActiveElement.Shape, this))
+                    else if (helper.CurrentClickedShapeSegment != null && helper.CanShowTooltip(ActiveElement.Shape, shapeLayer))
                     {
-                        this.ShowTooltip(ActiveElement.Shape, e.TouchPoint, isCurrentSegment, helper.CurrentClickedShapeSegment);
+                        helper.ShowTooltip(ActiveElement.Shape, e.TouchPoint, isCurrentSegment, shapeLayer, helper.CurrentClickedShapeSegment);
                     }
                 }
-
-                this.RaiseOnTapped(e.TouchPoint);
-                isTouchHandled = true;
             }
-            else if (e.Action == PointerActions.Moved && e.PointerDeviceType == PointerDeviceType.Mouse)
+            else if (isMouseMove && isTarget)
             {
-                (bool isCurrentSegment, _, _) = helper.OnPointerMoved(e, this);
-                if (helper.CurrentHoveredSegment != null && helper.CanShowTooltip(ActiveElement.Shape, this))
+                (bool isCurrentSegment, _, _) = helper.OnPointerMoved(e, shapeLayer);
+                if (helper.CurrentHoveredSegment != null && helper.CanShowTooltip(ActiveElement.Shape, shapeLayer))
                 {
-                    this.ShowTooltip(ActiveElement.Shape, e.TouchPoint, isCurrentSegment, helper.CurrentHoveredSegment);
+                    helper.ShowTooltip(ActiveElement.Shape, e.TouchPoint, isCurrentSegment, shapeLayer, helper.CurrentHoveredSegment);
                 }
             }
-            else if (e.Action == PointerActions.Exited)
+            else if (isMouseMove || e.Action == PointerActions.Exited)
             {
-                helper.ResetHoveredSegments(this);
+                helper.ResetHoveredSegments(shapeLayer);
             }
+        }
+
+        private static bool IsUnderPoint(IShapeLayer shapeLayer, Point point)
+        {
+            var helper = GetShapeHelper((BindableObject)shapeLayer);
+            return helper.Segments.Any(segment => segment.Path != null && PathExtension.Contains(segment.Path, (PointF)point))
+                || (helper.CheckShapeHasBubble(shapeLayer) && helper.MapBubbleCollection.Values.Any(bubble => helper.IsPointInsideBubble((Point)bubble.MidPoint, bubble.BubbleWidth / 2, point)));
         }
 
         /// <summary>

@@ -192,25 +192,22 @@ namespace Syncfusion.Maui.Maps
 
         internal override bool CanAddTooltipLayout()
         {
-            return this.ShowMarkerTooltip;
+            return this.ShowMarkerTooltip || MapShapeLayer.HasSublayerTooltip(this);
         }
 
         internal override bool CanRemoveTooltipLayout()
         {
-            return this.ShowMarkerTooltip;
+            return this.CanAddTooltipLayout();
         }
 
         /// <summary>
-        /// Handles a pointer event: a release taps a marker and the layer.
+        /// Handles a pointer event: a release taps a marker and the layer; the shape sublayers'
+        /// shapes take it as on a shape layer.
         /// </summary>
         internal override void OnTouchListener(PointerEventArgs e, ref bool isTouchHandled)
         {
-            if (e.Action == PointerActions.Released)
-            {
-                this.TapMarker(e);
-                this.RaiseOnTapped(e.TouchPoint);
-                isTouchHandled = true;
-            }
+            MapShapeLayer.OnShapesTouch(this, e);
+            isTouchHandled = e.Action == PointerActions.Released;
         }
 
         private static void OnLayoutPropertyChanged(BindableObject bindable, object oldValue, object newValue)

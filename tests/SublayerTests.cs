@@ -111,6 +111,48 @@ namespace Syncfusion.Maui.Maps.Tests
         }
 
         [Fact]
+        public void TapsAndMouseMovesOnASublayerShapeAreHandledByTheSublayer()
+        {
+            var sublayer = new MapShapeSublayer
+            {
+                ShapesSource = TestMaps.Source(TestMaps.TwoSquares),
+                ShapeDataField = "name",
+                PrimaryValuePath = "Name",
+                DataSource = TestMaps.Countries(new Country { Name = "A" }, new Country { Name = "B" }),
+                EnableSelection = true,
+                ShowShapeTooltip = true,
+                SelectedShapeFill = Colors.Red,
+                ShapeHoverFill = Colors.Orange,
+            };
+            var (layer, maps, host) = Show(sublayer);
+            layer.EnableSelection = true;
+            object selected = null;
+            sublayer.ShapeSelected += (sender, e) => selected = e.DataItem;
+
+            TestMaps.Tap(maps, new Point(66, 200));
+            Assert.Equal("A", selected?.ToString());
+            Assert.Equal(new[] { "A" }, sublayer.SelectedItems.Select(item => item.ToString()));
+            Assert.Empty(layer.SelectedItems);
+            host.Advance(200);
+            Assert.Contains("fill=\"#FF0000\"", host.DrawSvg());
+            Assert.True(layer.MapTooltip.IsVisible);
+            Assert.Contains(layer.MapTooltipLayout, maps.PlotArea.Children);
+            Assert.Equal("A", ((Label)layer.MapTooltip.Content).Text);
+
+            maps.PlotArea.OnTouch(new Syncfusion.Maui.Core.Internals.PointerEventArgs(Syncfusion.Maui.Core.Internals.PointerActions.Moved, new Point(333, 200), Syncfusion.Maui.Core.Internals.PointerDeviceType.Mouse));
+            Assert.True(sublayer.ShapeHelper.Segments[1].IsHovered);
+            Assert.False(layer.ShapeHelper.Segments[1].IsHovered);
+            Assert.Equal(Colors.Orange, sublayer.ShapeHelper.Segments[1].ShapeFill.ToColor());
+
+            // A tile layer hands taps to its shape sublayer the same way.
+            var tileSublayer = new MapShapeSublayer { ShapesSource = TestMaps.Source(TestMaps.TwoSquares), EnableSelection = true };
+            var tileLayer = new MapTileLayer();
+            tileLayer.Sublayers.Add(tileSublayer);
+            TestMaps.Tap(TestMaps.Show(tileLayer).Maps, tileSublayer.ShapeHelper.Segments[0].Path.Bounds.Center);
+            Assert.True(tileSublayer.ShapeHelper.Segments[0].IsSelected);
+        }
+
+        [Fact]
         public void SublayersFollowZoomAndPan()
         {
             var line = new MapLine { From = new MapLatLng(0, 0), To = new MapLatLng(0, 30) };
