@@ -595,21 +595,6 @@ namespace Syncfusion.Maui.Maps
             return this.CanAddTooltipLayout();
         }
 
-        internal override void ShowTooltip(ActiveElement activeElement, Point touchPoint, bool isSameElement, MapSegment segment = null, MapBubble bubble = null)
-        {
-            this.ShapeHelper.ShowTooltip(activeElement, touchPoint, isSameElement, this, segment, bubble);
-        }
-
-        internal override View GetTooltipView(ActiveElement activeElement, MapTooltipInfo tooltipInfo, MapSegment segment = null, MapBubble bubble = null)
-        {
-            return this.ShapeHelper.GetTooltipView(activeElement, tooltipInfo, this, segment, bubble);
-        }
-
-        internal override MapTooltipInfo GetTooltipInfo(ActiveElement activeElement, MapSegment segment = null, MapBubble bubble = null)
-        {
-            return this.ShapeHelper.GetTooltipInfo(activeElement, this, segment, bubble);
-        }
-
         /// <summary>
         /// Handles a pointer event on the layer's shapes and its shape sublayers' shapes.
         /// </summary>
