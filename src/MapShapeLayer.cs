@@ -72,7 +72,7 @@ namespace Syncfusion.Maui.Maps
         /// <summary>
         /// Identifies the <see cref="ColorMappings"/> bindable property.
         /// </summary>
-        public static readonly BindableProperty ColorMappingsProperty = BindableProperty.Create(nameof(ColorMappings), typeof(ObservableCollection<ColorMapping>), typeof(MapShapeLayer), null, propertyChanged: OnShapeAppearancePropertyChanged, defaultValueCreator: bindable => new ObservableCollection<ColorMapping>());
+        public static readonly BindableProperty ColorMappingsProperty = BindableProperty.Create(nameof(ColorMappings), typeof(ObservableCollection<ColorMapping>), typeof(MapShapeLayer), null, propertyChanged: OnColorMappingsPropertyChanged, defaultValueCreator: bindable => new ObservableCollection<ColorMapping>());
 
         /// <summary>
         /// Identifies the <see cref="DataLabelSettings"/> bindable property.
@@ -833,6 +833,12 @@ namespace Syncfusion.Maui.Maps
         {
             // The theme sets these from MapLayer's constructor, before the layer has its helper.
             Redraw(bindable, GetShapeHelper(bindable)?.OnShapeCustomizePropertiesChanged((IShapeLayer)bindable) == true);
+        }
+
+        private static void OnColorMappingsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            OnShapeAppearancePropertyChanged(bindable, oldValue, newValue);
+            OnLegendPropertyChanged(bindable, oldValue, newValue);
         }
 
         private static void OnPrimaryValuePathPropertyChanged(BindableObject bindable, object oldValue, object newValue)

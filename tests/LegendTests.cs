@@ -42,6 +42,13 @@ namespace Syncfusion.Maui.Maps.Tests
             Assert.Equal("Top", ((Label)((StackLayout)Items(host)[3]).Children[1]).Text);
             Assert.Equal(0, AbsoluteLayout.GetLayoutBounds(host.Find<SfLegend>().Single()).Top);
             Assert.Equal(legendBounds.Height, AbsoluteLayout.GetLayoutBounds(maps.PlotArea).Top);
+
+            // A new mappings collection set after the map is shown replaces the legend's items, and is followed.
+            layer.ColorMappings = new System.Collections.ObjectModel.ObservableCollection<ColorMapping> { new EqualColorMapping { Value = "a", Color = Colors.Gray, Text = "Only" } };
+            layer.ColorMappings.Add(new EqualColorMapping { Value = "b", Color = Colors.Black, Text = "Added" });
+            items = Items(host).Cast<StackLayout>().ToList();
+            Assert.Equal(new[] { "Only", "Added" }, items.Select(item => ((Label)item.Children[1]).Text));
+            Assert.Equal(Colors.Gray, ((SolidColorBrush)((Rectangle)items[0].Children[0]).Fill).Color);
         }
 
         [Theory]
