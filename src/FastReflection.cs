@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Reflection;
 using System.Linq.Expressions;
 
@@ -239,7 +240,7 @@ namespace Syncfusion.Maui.Maps
             return value;
         }
 
-        Dictionary<TKey, TValue> cache = new();
+        ConcurrentDictionary<TKey, TValue> cache = new();
     }
 
     internal interface IFastReflectionCache<TKey, TValue>

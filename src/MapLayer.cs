@@ -423,8 +423,8 @@ namespace Syncfusion.Maui.Maps
                         // The fill brush is sized to the path bounds, so gradients stretch across
                         // each icon.
                         canvas.SetFillPaint((Paint)marker.IconFill, marker.Path.Bounds);
-                        canvas.DrawPath(marker.Path);
                         canvas.FillPath(marker.Path);
+                        canvas.DrawPath(marker.Path);
                     }
                 }
             }

@@ -180,10 +180,10 @@ namespace Syncfusion.Maui.Maps
                     // A new path is built on every frame rather than extended, so each frame shows
                     // the first points up to the current progress.
                     polyline.PolylinePath = new PathF();
-                    // value runs from 0 to 1 after easing, so the number of points drawn grows
-                    // with progress. For example, with 5 points and value 0.5, indexes 0 to 2 are
-                    // drawn, because 2 < 2.5 but 3 is not. At value 1, all points are drawn.
-                    for (var index = 0; index < polyline.Points.Count * value; index++)
+                    // The number of points drawn grows with the eased value. For example, with 5
+                    // points and value 0.5, indexes 0 to 2 are drawn, because 2 < 2.5 but 3 is
+                    // not. At value 1, or above it when the easing overshoots, all points are drawn.
+                    for (var index = 0; index < polyline.Points.Count * Math.Min(value, 1); index++)
                     {
                         var position = Maps.Layer.ScreenPointFromLatLng(polyline.Points[index].Longitude, polyline.Points[index].Latitude);
                         if (index == 0)
@@ -310,9 +310,8 @@ namespace Syncfusion.Maui.Maps
         {
             this.canAnimate = true;
             UpdateSublayer();
-            // This handler assumes Maps and PlotArea are set. It is hooked only through polylines
-            // belonging to this layer.
-            this.Maps.PlotArea.SubVectorLayerRendererView?.InvalidateDrawable();
+            // The polylines' points may change before the layer joins a map.
+            this.Maps?.PlotArea?.SubVectorLayerRendererView?.InvalidateDrawable();
         }
 
         private void MapPolylinePropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -254,7 +254,9 @@ namespace Syncfusion.Maui.Maps
 			}
 			else if (source is FileMapSource fileSource)
 			{
-				ReadFileSource(shapeReader, fileSource.File, dataReader);
+				// This blocks on the read, which runs on a worker so that its continuations do not
+				// need the blocked calling context.
+				Task.Run(() => ReadFileSource(shapeReader, fileSource.File, dataReader)).Wait();
 			}
 
 			CalculateBoundingBox();
@@ -307,9 +309,7 @@ namespace Syncfusion.Maui.Maps
 
 						do
 						{
-							this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index);
-
-							if (index != -1)
+							if (this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index) && index != -1)
 							  {
 							    this.Segments[index].SourceDataLabelText = propertyAccessor.GetValue(enumerator.Current)?.ToString();
 							    this.UpdateDataLabel(this.Segments[index], shapeLayer);
@@ -326,9 +326,7 @@ namespace Syncfusion.Maui.Maps
 			{
 				foreach (var obj in this.ItemsSource)
 				{
-					this.ItemSourceIndexKeyValues.TryGetValue(obj, out var index);
-
-					if (index != -1)
+					if (this.ItemSourceIndexKeyValues.TryGetValue(obj, out var index) && index != -1)
 					{
 						this.UpdateDataLabel(this.Segments[index], shapeLayer);
 					}
@@ -359,9 +357,7 @@ namespace Syncfusion.Maui.Maps
 						propertyAccessor.SetPropertyName(shapeLayer.BubbleSettings.ColorValuePath, itemSource);
 						do
 						{
-							this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index);
-
-							if (index != -1)
+							if (this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index) && index != -1)
 							{
 								if (this.MapBubbleCollection.ContainsKey(index))
 								{
@@ -403,8 +399,7 @@ namespace Syncfusion.Maui.Maps
 						propertyAccessor.SetPropertyName(shapeLayer.BubbleSettings.SizeValuePath, itemSource);
 						do
 						{
-							this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index);
-							if (index != -1)
+							if (this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index) && index != -1)
 							{
 								if (this.MapBubbleCollection.ContainsKey(index))
 								{
@@ -692,9 +687,8 @@ namespace Syncfusion.Maui.Maps
 			this.ResetMapSegment(item);
 			this.FillMapSegment(item, shapeLayer);
 
-			// A missing key yields 0 here, not -1, so removing previousItem then targets bubble 0.
-			this.ItemSourceIndexKeyValues.TryGetValue(item, out int previousItem);
-			this.MapBubbleCollection.Remove(previousItem);
+			// A missing key removes no bubble.
+			this.MapBubbleCollection.Remove(this.ItemSourceIndexKeyValues.TryGetValue(item, out int previousItem) ? previousItem : -1);
 			this.ItemSourceIndexKeyValues.Remove(item);
 			// Remove-then-Add replaces the entry, because Add alone would throw on the existing
 			// key.
@@ -867,8 +861,7 @@ namespace Syncfusion.Maui.Maps
 					propertyAccessor.SetPropertyName(shapeLayer.ShapeColorValuePath, itemSource);
 					do
 					{
-						this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index);
-						if (index != -1)
+						if (this.ItemSourceIndexKeyValues.TryGetValue(enumerator.Current, out var index) && index != -1)
 						{
 							this.Segments[index].ShapeColorValue = propertyAccessor.GetValue(enumerator.Current);
 						}
@@ -1488,6 +1481,12 @@ namespace Syncfusion.Maui.Maps
 			}
 
 			this.FillMapSegments(shapeLayer);
+			if (shapeLayer.BubbleSettings != null && shapeLayer.ShowBubbles)
+			{
+				this.CalculateSizeRatio(shapeLayer);
+				this.CreateBubbles(shapeLayer);
+			}
+
 			return true;
 		}
 
@@ -2197,14 +2196,15 @@ namespace Syncfusion.Maui.Maps
 		/// <summary>
 		/// Maps a data value linearly from [MinValue, MaxValue] onto [ActualMinSize,
 		/// ActualMaxSize]. Example: values 10..50 with sizes 3..10 give a value of 30 the ratio 0.5
-		/// and a width of 6.5. NaN is returned when either configured size is not positive, and
-		/// DrawBubble then skips the bubble.
+		/// and a width of 6.5; equal values (one bubble, or all of one size) take ActualMaxSize.
+		/// NaN is returned when either configured size is not positive, and DrawBubble then skips
+		/// the bubble.
 		/// </summary>
 		private float GetBubbleSize(double bubbleSize, IShapeLayer shapeLayer)
 		{
 			if (shapeLayer.BubbleSettings != null && shapeLayer.BubbleSettings.MinSize > 0 && shapeLayer.BubbleSettings.MaxSize > 0)
 			{
-				double ratio = (bubbleSize - shapeLayer.BubbleSettings.MinValue) / (shapeLayer.BubbleSettings.MaxValue - shapeLayer.BubbleSettings.MinValue);
+				double ratio = shapeLayer.BubbleSettings.MaxValue == shapeLayer.BubbleSettings.MinValue ? 1 : (bubbleSize - shapeLayer.BubbleSettings.MinValue) / (shapeLayer.BubbleSettings.MaxValue - shapeLayer.BubbleSettings.MinValue);
 				return (float)((ratio * (shapeLayer.BubbleSettings.ActualMaxSize - shapeLayer.BubbleSettings.ActualMinSize)) + shapeLayer.BubbleSettings.ActualMinSize);
 			}
 
@@ -2234,7 +2234,7 @@ namespace Syncfusion.Maui.Maps
 		/// Package files are matched by exact lowercase extension. A .shp file's attribute table is
 		/// looked up under the same name with .dbf.
 		/// </summary>
-		private async void ReadFileSource(ShapeReader shapeReader, string fileName, DBFReader dBFReader)
+		private async Task ReadFileSource(ShapeReader shapeReader, string fileName, DBFReader dBFReader)
 		{
 			if (System.IO.Path.GetExtension(fileName) == ".json")
 			{

@@ -87,8 +87,8 @@ namespace Syncfusion.Maui.Maps
                 // smaller X keeps the multiplier non-negative, so the cross-multiplied comparison
                 // needs no division.
                 if (((newPoint.X < point.X) == (point.X <= oldPoint.X))
-                    && ((point.Y - (long)vertex1.Y) * (vertex2.X - vertex1.X)
-                    < (vertex2.Y - (long)vertex1.Y) * (point.X - vertex1.X)))
+                    && ((point.Y - vertex1.Y) * (vertex2.X - vertex1.X)
+                    < (vertex2.Y - vertex1.Y) * (point.X - vertex1.X)))
                 {
                     result = !result;
                 }

@@ -109,6 +109,12 @@ namespace Syncfusion.Maui.Maps.Tests
             Assert.Equal(layer.BubbleSettings.Fill.ToColor(), bubbles[0].BubbleFill.ToColor());
             Assert.Equal(layer.ShapeHelper.Segments[2].MidPoint, bubbles[2].MidPoint);
             Assert.Contains("fill=\"#FFA500\" opacity=\"0.4\"", host.DrawSvg());
+
+            // A new data source sizes its bubbles; a single bubble has no range of values and
+            // takes the largest size.
+            layer.DataSource = TestMaps.Countries(new Country { Name = "A", Population = 100 });
+            Assert.Equal(new[] { 30f }, bubbles.Values.Select(bubble => bubble.BubbleWidth));
+            Assert.Contains("rx=\"15\"", host.DrawSvg());
         }
     }
 }

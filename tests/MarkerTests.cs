@@ -31,6 +31,9 @@ namespace Syncfusion.Maui.Maps.Tests
             string svg = host.DrawSvg();
             Assert.Contains("fill=\"#FF0000\"", svg);
             Assert.Contains("stroke=\"#0000FF\"", svg);
+
+            // The outline is drawn over the fill, which would otherwise cover its inner half.
+            Assert.True(svg.IndexOf("fill=\"#FF0000\"") < svg.IndexOf("stroke=\"#0000FF\""));
         }
 
         [Theory]

@@ -57,12 +57,14 @@ namespace Syncfusion.Maui.Maps.Tests
         public void APolylineWithADurationDrawsProgressively()
         {
             var polyline = new MapPolyline();
+            var layer = new MapPolylineLayer { AnimationDuration = 1000, Polylines = { polyline } };
+
+            // Points added before the layer joins a map.
             for (int i = 0; i <= 4; i++)
             {
                 polyline.Points.Add(new MapLatLng(0, i * 7.5));
             }
 
-            var layer = new MapPolylineLayer { AnimationDuration = 1000, Polylines = { polyline } };
             var (_, _, host) = Show(layer);
             host.Advance(400);
             int halfway = polyline.PolylinePath.Points.Count();
@@ -71,6 +73,12 @@ namespace Syncfusion.Maui.Maps.Tests
             Assert.InRange(halfway, 2, 4);
             Assert.Equal(5, polyline.PolylinePath.Points.Count());
             Assert.Contains("L400,267.01\"", host.DrawSvg());
+
+            // An easing that overshoots 1 draws every point and no more.
+            layer.AnimationEasing = Microsoft.Maui.Easing.SpringOut;
+            polyline.Points.Add(new MapLatLng(10, 30));
+            host.Advance(600);
+            Assert.Equal(6, polyline.PolylinePath.Points.Count());
         }
 
         [Fact]
