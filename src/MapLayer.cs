@@ -686,8 +686,8 @@ namespace Syncfusion.Maui.Maps
             // While rendering tooltip at marker, we are getting tooltip position based on the provided point and marker size(IconWidth, IconHeight)
             // But we are not providing the marker width and height, to position the tooltip perfectly in the marker's center with respect to templated view or icon view.
             // So, we got marker's width and height by calculating desired height and width.
-            float height = (float)((marker.CustomView != null) ? (double)marker.CustomView.DesiredSize.Height / 2 : marker.IconHeight / 2);
-            float width = (float)((marker.CustomView != null) ? (double)marker.CustomView.DesiredSize.Width / 2 : marker.IconWidth / 2);
+            float height = (float)((marker.CustomView != null) ? marker.CustomView.DesiredSize.Height / 2 : marker.IconHeight / 2);
+            float width = (float)((marker.CustomView != null) ? marker.CustomView.DesiredSize.Width / 2 : marker.IconWidth / 2);
 
             // This method calculates the final rectangle which is used for tooltip positioning, based on the marker's position, child's alignment and offset.
             targetRect = GetMarkerTooltipPosition(marker, width, height, targetRect);
@@ -1142,19 +1142,19 @@ namespace Syncfusion.Maui.Maps
                                     Maps.PlotArea.AbortAnimation("ZoomingAnimation");
                                 }
 
-                                double length = IsDoubleTapped == true ? 200 : 600;
+                                uint length = IsDoubleTapped ? 200u : 600u;
                                 // Animates from the current scale to the requested zoom level in
                                 // 16 ms frames. A double tap runs for 200 ms and other changes for
                                 // 600 ms. Any running "ZoomingAnimation" is aborted first, so only
                                 // one zoom animation drives the listener at a time.
-                                Maps.PlotArea.Animate("ZoomingAnimation", OnZoomLevelAnimationUpdate, endValue, ZoomPanBehavior.ZoomLevel, 16, (uint)length, Easing.SinInOut, OnZoomLevelAnimationFinished);
+                                Maps.PlotArea.Animate("ZoomingAnimation", OnZoomLevelAnimationUpdate, endValue, ZoomPanBehavior.ZoomLevel, 16, length, Easing.SinInOut, OnZoomLevelAnimationFinished);
                             }
                             else
                             {
                                 // Without animation, the zoom pivots on the latitude and longitude
                                 // unless it came from a double tap. The flags are reset right
                                 // after, so the next zoom starts clean.
-                                PivotIsLatLng = (IsDoubleTapped == false);
+                                PivotIsLatLng = !IsDoubleTapped;
 #pragma warning disable CS0618 // Type or member is obsolete
                                 Maps.PlotArea.MapPanZoomListener.ZoomTo(zoomPan.ZoomLevel);
 #pragma warning restore CS0618 // Type or member is obsolete
@@ -1397,7 +1397,7 @@ namespace Syncfusion.Maui.Maps
                 // This flag stays true until the animation finishes, which suppresses the
                 // ZoomLevel handler for property changes raised while the zoom steps are applied.
                 IsZoomLevelChangedInternally = true;
-                PivotIsLatLng = (IsDoubleTapped == false);
+                PivotIsLatLng = !IsDoubleTapped;
 #pragma warning disable CS0618 // Type or member is obsolete
                 Maps.PlotArea.MapPanZoomListener.ZoomTo(value);
 #pragma warning restore CS0618 // Type or member is obsolete

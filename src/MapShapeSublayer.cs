@@ -248,7 +248,7 @@ namespace Syncfusion.Maui.Maps
         /// </summary>
         public object DataSource
         {
-            get { return (object)this.GetValue(DataSourceProperty); }
+            get { return this.GetValue(DataSourceProperty); }
             set { this.SetValue(DataSourceProperty, value); }
         }
 

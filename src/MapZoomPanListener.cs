@@ -10,18 +10,18 @@ namespace Syncfusion.Maui.Maps
     /// </summary>
     internal class MapZoomPanListener : PanZoomListener, IDoubleTapGestureListener
     {
-        private readonly bool baseIsImageryLayer;
+        private readonly bool isImageryLayer;
 
         internal bool IsDoubleTap { get; set; }
 
         internal MapZoomPanListener(bool isImageryLayer)
         {
-            baseIsImageryLayer = isImageryLayer;
+            this.isImageryLayer = isImageryLayer;
         }
 
         public override void OnPinch(PinchEventArgs e)
         {
-            if (baseIsImageryLayer)
+            if (isImageryLayer)
             {
                 if (!AllowPinchZoom)
                 {

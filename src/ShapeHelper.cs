@@ -1743,9 +1743,8 @@ namespace Syncfusion.Maui.Maps
 		/// </summary>
 		internal Point GetCartesianPoint(double latitude, double longitude)
 		{
-			BoundingBox it = this.BoundingBox;
-			float x = (float)Math.Abs(latitude - it.MinX);
-			float y = (float)Math.Abs(it.MaxY - longitude);
+			float x = (float)Math.Abs(latitude - this.BoundingBox.MinX);
+			float y = (float)Math.Abs(this.BoundingBox.MaxY - longitude);
 			return new Point(x, y);
 		}
 
@@ -2325,24 +2324,22 @@ namespace Syncfusion.Maui.Maps
 			Point latlng = new();
 			double size = this.LayoutType == LayoutType.Tile ? 512 : Math.Min(this.Maps.PlotAreaBounds.Width, this.Maps.PlotAreaBounds.Height);
 			size *= this.ScaleFactor;
-			double _X = MinMax(point.X - this.TransTransform.X, 0.0, size - 1) / size - 0.5;
-			double _Y = 0.5 - (MinMax(point.Y - this.TransTransform.Y, 0.0, size - 1) / size);
-			// Inverse Mercator: a normalised _Y of 0 maps to latitude 0, and positive values map
+			double x = MinMax(point.X - this.TransTransform.X, 0.0, size - 1) / size - 0.5;
+			double y = 0.5 - (MinMax(point.Y - this.TransTransform.Y, 0.0, size - 1) / size);
+			// Inverse Mercator: a normalised y of 0 maps to latitude 0, and positive values map
 			// to the north.
-			double Lat = 90.0 - 360.0 * Math.Atan(Math.Exp(-_Y * 2.0 * Math.PI)) / Math.PI;
-			// _X runs from -0.5 to 0.5, so longitude spans -180 to 180. Example: the horizontal
+			double latitude = 90.0 - 360.0 * Math.Atan(Math.Exp(-y * 2.0 * Math.PI)) / Math.PI;
+			// x runs from -0.5 to 0.5, so longitude spans -180 to 180. Example: the horizontal
 			// middle of the map gives longitude 0.
-			double Lon = 360.0 * _X;
-			latlng.X = (float)Lon;
-			latlng.Y = (float)Lat;
+			double longitude = 360.0 * x;
+			latlng.X = (float)longitude;
+			latlng.Y = (float)latitude;
 			return latlng;
 		}
 
 		private static double MinMax(double value, double minValue, double maxValue)
 		{
-			double minimum = Math.Max(value, minValue);
-			double result = Math.Min(minimum, maxValue);
-			return result;
+			return Math.Min(Math.Max(value, minValue), maxValue);
 		}
 
 		/// <summary>

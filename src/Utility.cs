@@ -24,15 +24,11 @@ namespace Syncfusion.Maui.Maps
             offset = offset > 1 ? 1 : offset;
             offset = offset < 0 ? 0 : offset;
 
-            var col = new Color
-                (
-                    (float)((color2.Red * offset) + (color1.Red * (1 - offset))),
-                   (float)((color2.Green * offset) + (color1.Green * (1 - offset))),
-                   (float)((color2.Blue * offset) + (color1.Blue * (1 - offset))),
-                    255f
-                );
-
-            return col;
+            return new Color(
+                (color2.Red * offset) + (color1.Red * (1 - offset)),
+                (color2.Green * offset) + (color1.Green * (1 - offset)),
+                (color2.Blue * offset) + (color1.Blue * (1 - offset)),
+                255f);
         }
 
         /// <summary>
@@ -41,10 +37,10 @@ namespace Syncfusion.Maui.Maps
         /// </summary>
         internal static void ValidateMinimumMaximumValue(ref double minimum, ref double maximum)
         {
-            double _min = double.IsNaN(minimum) ? 0 : minimum;
-            double _max = double.IsNaN(maximum) ? 0 : maximum;
-            minimum = _min < _max ? _min : _max;
-            maximum = _min > _max ? _min : _max;
+            double min = double.IsNaN(minimum) ? 0 : minimum;
+            double max = double.IsNaN(maximum) ? 0 : maximum;
+            minimum = min < max ? min : max;
+            maximum = min > max ? min : max;
         }
         /// <summary>
         /// Even-odd crossing test. Each edge that spans the point's X and lies on the far side of
